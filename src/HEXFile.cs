@@ -44,7 +44,7 @@ namespace obberio
             {
                 int dataType = 0;
                 char lead;
-                if (rline.Substring(0, 1) == "")
+                if (rline == "")
                     lead = ' ';
                 else
                     lead = rline.Substring(0, 1)[0];
@@ -164,7 +164,7 @@ namespace obberio
                         }
                         temp = (hexdata[i].address & ROW_START_MASK);
                         index = 0;
-                        while (index < LOWER_BYTE_MASK)
+                        while (index <= LOWER_BYTE_MASK)
                         {
 							if (((index + 1) % 4) == 0)
 							{
@@ -177,7 +177,7 @@ namespace obberio
 							++index;
 						}
                         index = 0;
-                        while (index < dummysize - 1)
+                        while (index < dummysize)
                         {
                             rowdata[index] = dummydata[index];
                             if (((index + 1) % 4 != 0) && (dummydata[index] != 0xFF))
@@ -191,7 +191,7 @@ namespace obberio
                         dummysize = (byte)((hexdata[i].address & 0xFF) + hexdata[i].datlen - 256);
                         hexdata[i].datlen = hexdata[i].datlen - dummysize;
                         int index = 0;
-                        while (index < dummysize - 1)
+                        while (index < dummysize)
                         {
                             dummydata[index] = (byte)int.Parse(hexdata[i].data.Substring((index * 2) + (hexdata[i].datlen * 2), 2), NumberStyles.HexNumber);
                             index++;
@@ -199,7 +199,7 @@ namespace obberio
                     }
                     TripleByteCount = (int)(hexdata[i].address & LOWER_BYTE_MASK);
                     int datalength = 0;
-                    while (datalength < hexdata[i].datlen - 1)
+                    while (datalength < hexdata[i].datlen)
                     {
                         rowdata[(int)TripleByteCount] = (byte)int.Parse(hexdata[i].data.Substring(datalength * 2, 2), NumberStyles.HexNumber);
                         TripleByteCount++;

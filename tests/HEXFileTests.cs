@@ -29,6 +29,13 @@ namespace obberio.Tests
             Assert.Equal(Samples.Row400, rows[16]);
             Assert.Equal("000410 01 00 40 00 FF FF 37 00 FF FF FF 00 FF FF FF 00 ", rows[17]);
             Assert.Equal("0004F0 FF FF FF 00 FF FF FF 00 FF FF FF 00 FF FF FF 00 ", rows[31]);
+
+            // a record that crosses into the next row, and a record whose last byte is not a phantom byte
+            file = Read(":020000040000FA\r\n:0704FC0001020300040506E4\r\n:03050400070809DC\r\n:00000001FF\r\n");
+            Assert.Equal(0, file.importP24HexFile());
+            rows = file.progData.Split(new[] { "\r\n" }, System.StringSplitOptions.None);
+            Assert.Equal("0004F0 FF FF FF 00 FF FF FF 00 FF FF FF 00 01 02 03 00 ", rows[15]);
+            Assert.Equal("000500 04 05 06 00 07 08 09 00 FF FF FF 00 FF FF FF 00 ", rows[16]);
         }
 
         [Fact]
