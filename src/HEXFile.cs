@@ -10,7 +10,7 @@ namespace obberio
 
         private const Int32 LOWER_WORD_MASK = 0x0000ffff;
         private const Int32 ROW_START_MASK = 0x00ffff00;
-        private const Int32 UPPER_BYTE_MASK2 = 0x01ff0000;
+        private const Int32 UPPER_BYTE_MASK = 0x01ff0000;
         private const Int32 LOWER_BYTE_MASK = 0x000000ff;
         private const uint FLASH_START = 0x00000000;
         private const uint FLASH_END = 0x02000000;
@@ -47,7 +47,7 @@ namespace obberio
                 if (rline == "")
                     lead = ' ';
                 else
-                    lead = rline.Substring(0, 1)[0];
+                    lead = rline[0];
                 switch (lead)
                 {
                     case '\r':
@@ -79,70 +79,69 @@ namespace obberio
         //----------------------------------------
         public int importP24HexFile()
         {
-            long row_address = 0;
+            long extended_address = 0;
             byte hexDatLen = 0;
-            long hexAddress = 0, temp = 0; ;
-            byte hexRecord = 0;
+            long hexAddress = 0, row_start = 0;
+            byte recordType = 0;
             string hexSt;
 
             //行データバッファ
             byte[] rowdata = new byte[256];
 
-            int TripleByteCount;
+            int byteIndex;
             string CurLine = "";
 
-            byte[] dummydata = new byte[16];
-            byte dummysize = 0;
-            int dummyqty = 0;
+            byte[] spilldata = new byte[16];
+            byte spillsize = 0;
 
             progData = "";
 
             string[] splitter = new string[] { "\r\n" };
             string[] data = this.hexData.Substring(0, this.hexData.Length - 2).Split(splitter, StringSplitOptions.None);
-            HEXDATA[] hexdata = new HEXDATA[data.Length];
+            HEXDATA[] records = new HEXDATA[data.Length];
 
             int i;
             for (i = 0; i < data.Length; i++)
             {
-                hexDatLen = (byte)int.Parse(data[i].Substring(1, 2), System.Globalization.NumberStyles.HexNumber);
+                hexDatLen = (byte)int.Parse(data[i].Substring(1, 2), NumberStyles.HexNumber);
                 hexAddress = int.Parse(data[i].Substring(3, 4), NumberStyles.HexNumber) & LOWER_WORD_MASK;
-                hexRecord = (byte)int.Parse(data[i].Substring(7, 2), NumberStyles.HexNumber);
+                recordType = (byte)int.Parse(data[i].Substring(7, 2), NumberStyles.HexNumber);
                 hexSt = data[i].Substring(9, (hexDatLen * 2));
-                switch (hexRecord)
+                switch (recordType)
                 {
                     case 4: // Extended Linear Address Record
-                        row_address = ((long)int.Parse(data[i].Substring(9, 4), NumberStyles.HexNumber) & LOWER_WORD_MASK);
+                        extended_address = (int.Parse(data[i].Substring(9, 4), NumberStyles.HexNumber) & LOWER_WORD_MASK);
                         break;
                     case 0: // data record
-                        hexdata[i].address = ((row_address * 65536) + (hexAddress & 0xFFFF));
-                        hexdata[i].data = data[i].Substring(9, (hexDatLen * 2));
-                        hexdata[i].datlen = (int)hexDatLen;
+                        records[i].address = ((extended_address * 65536) + (hexAddress & LOWER_WORD_MASK));
+                        records[i].data = data[i].Substring(9, (hexDatLen * 2));
+                        records[i].datlen = hexDatLen;
                         break;
                     default:
                         continue;
                 }
             }
-            quickSortHex(hexdata, 0, hexdata.Length - 1);
-            for (TripleByteCount = 0x0; TripleByteCount <= LOWER_BYTE_MASK; TripleByteCount++)
+            quickSortHex(records, 0, records.Length - 1);
+            for (byteIndex = 0x0; byteIndex <= LOWER_BYTE_MASK; byteIndex++)
             {
-                if (((TripleByteCount + 1) % 4) == 0)
-                    rowdata[TripleByteCount] = 0x00;
+                if (((byteIndex + 1) % 4) == 0)
+                    rowdata[byteIndex] = 0x00;
                 else
-                    rowdata[TripleByteCount] = 0xFF;
+                    rowdata[byteIndex] = 0xFF;
             }
             // 最初の行アドレス0x100アラインをデフォルトとする
-            temp = (hexdata[0].address & ROW_START_MASK);
+            row_start = (records[0].address & ROW_START_MASK);
             //先頭行IDLEを判定し、IDLEであれば、全出力データを捨てる
             bool all_idle = true;
             i = 0;
-            while (i < hexdata.Length)
+            while (i < records.Length)
             {
-                long length_hlr = (hexdata[i].address & UPPER_BYTE_MASK2) / (65536);
-                if (length_hlr >= 0 && length_hlr <= 253)
+                long upper_byte = (records[i].address & UPPER_BYTE_MASK) / (65536);
+                if (upper_byte >= 0 && upper_byte <= 253)
                 {
-                    if ((hexdata[i].address - temp) > 0xff)
+                    if ((records[i].address - row_start) > LOWER_BYTE_MASK)
                     {
-                        long address2 = temp;
+                        long line_address = row_start;
                         int index = 0;
                         if (!all_idle)
                         {
@@ -150,10 +149,10 @@ namespace obberio
                             {
                                 if ((index % 16) == 0)
                                 {
-                                    CurLine = dec2Hex(address2, 6) + " ";
+                                    CurLine = dec2Hex(line_address, 6) + " ";
                                 }
                                 CurLine = CurLine + dec2Hex(rowdata[index], 2) + " ";
-                                address2++;
+                                line_address++;
                                 index++;
                                 if (((index % 16) == 0) && (index != 0x00))
                                 {
@@ -162,7 +161,7 @@ namespace obberio
                             }
                             all_idle = true;
                         }
-                        temp = (hexdata[i].address & ROW_START_MASK);
+                        row_start = (records[i].address & ROW_START_MASK);
                         index = 0;
                         while (index <= LOWER_BYTE_MASK)
                         {
@@ -177,54 +176,54 @@ namespace obberio
 							++index;
 						}
                         index = 0;
-                        while (index < dummysize)
+                        while (index < spillsize)
                         {
-                            rowdata[index] = dummydata[index];
-                            if (((index + 1) % 4 != 0) && (dummydata[index] != 0xFF))
+                            rowdata[index] = spilldata[index];
+                            if (((index + 1) % 4 != 0) && (spilldata[index] != 0xFF))
                                 all_idle = false;
                             index++;
                         }
-                        dummysize = 0;
+                        spillsize = 0;
                     }
-                    if (((hexdata[i].address + hexdata[i].datlen) - temp) > 0xff)
+                    if (((records[i].address + records[i].datlen) - row_start) > LOWER_BYTE_MASK)
                     {
-                        dummysize = (byte)((hexdata[i].address & 0xFF) + hexdata[i].datlen - 256);
-                        hexdata[i].datlen = hexdata[i].datlen - dummysize;
+                        spillsize = (byte)((records[i].address & LOWER_BYTE_MASK) + records[i].datlen - 256);
+                        records[i].datlen = records[i].datlen - spillsize;
                         int index = 0;
-                        while (index < dummysize)
+                        while (index < spillsize)
                         {
-                            dummydata[index] = (byte)int.Parse(hexdata[i].data.Substring((index * 2) + (hexdata[i].datlen * 2), 2), NumberStyles.HexNumber);
+                            spilldata[index] = (byte)int.Parse(records[i].data.Substring((index * 2) + (records[i].datlen * 2), 2), NumberStyles.HexNumber);
                             index++;
                         }
                     }
-                    TripleByteCount = (int)(hexdata[i].address & LOWER_BYTE_MASK);
-                    int datalength = 0;
-                    while (datalength < hexdata[i].datlen)
+                    byteIndex = (int)(records[i].address & LOWER_BYTE_MASK);
+                    int dataIndex = 0;
+                    while (dataIndex < records[i].datlen)
                     {
-                        rowdata[(int)TripleByteCount] = (byte)int.Parse(hexdata[i].data.Substring(datalength * 2, 2), NumberStyles.HexNumber);
-                        TripleByteCount++;
-                        if ((((datalength + 1) % 4) != 0) && (int.Parse(hexdata[i].data.Substring(datalength * 2, 2), NumberStyles.HexNumber) != 0xFF))
+                        rowdata[byteIndex] = (byte)int.Parse(records[i].data.Substring(dataIndex * 2, 2), NumberStyles.HexNumber);
+                        byteIndex++;
+                        if ((((dataIndex + 1) % 4) != 0) && (int.Parse(records[i].data.Substring(dataIndex * 2, 2), NumberStyles.HexNumber) != 0xFF))
                             all_idle = false;
-                        datalength++;
+                        dataIndex++;
                     }
                 }
                 i++;
             }
             // 最終データをプログラム部へ追加
-            long address = temp;
-            TripleByteCount = 0;
+            long address = row_start;
+            byteIndex = 0;
             if (!all_idle)
             {
-                while (TripleByteCount < 0x100)
+                while (byteIndex < 0x100)
                 {
-                    if ((TripleByteCount % 16) == 0)
+                    if ((byteIndex % 16) == 0)
                     {
                         CurLine = dec2Hex(address, 6) + " ";
                     }
-                    CurLine = CurLine + dec2Hex(rowdata[TripleByteCount], 2) + " ";
+                    CurLine = CurLine + dec2Hex(rowdata[byteIndex], 2) + " ";
                     address++;
-                    TripleByteCount++;
-                    if (((TripleByteCount % 16) == 0 )&& (TripleByteCount != 0x00))
+                    byteIndex++;
+                    if (((byteIndex % 16) == 0 )&& (byteIndex != 0x00))
                     {
                         this.progData = this.progData + CurLine + "\r\n";
                     }
@@ -301,9 +300,9 @@ namespace obberio
                 stmHexDataFile = new StreamReader(filename);
                 this.hexData = stmHexDataFile.ReadToEnd();
             }
-            catch (Exception ex01)
+            catch (Exception ex)
             {
-                Console.Write(ex01.ToString());
+                Console.Write(ex.ToString());
                 if (stmHexDataFile != null)
                     stmHexDataFile.Close();
                 return (-1);
