@@ -55,11 +55,11 @@ namespace obberio
                     throw new ApplicationException();
                 responseData = br.ReadBytes(256);
             }
-            catch (WebException be)
+            catch (WebException)
             {
                 return null;
             }
-            catch (Exception e)
+            catch (Exception)
             {
                 return null;
             }
@@ -131,7 +131,7 @@ namespace obberio
                     responseData = br.ReadBytes(256);
                 }
             }
-            catch (WebException be)
+            catch (WebException)
             {
                 return -1;
             }
@@ -173,7 +173,7 @@ namespace obberio
                 StreamReader reader = new StreamReader(listData);
                 string content = reader.ReadToEnd() + "\r\n";
             }
-            catch (Exception e) 
+            catch (Exception)
             {
                 return -3;
             }
@@ -197,7 +197,7 @@ namespace obberio
             if (e.EventType == ZipProgressEventType.Extracting_AfterExtractEntry)
             {
                 zipExtractFiles++;
-                worker.ReportProgress((int)(zipExtractFiles * 100 / zipTotalFiles));
+                worker.ReportProgress(zipExtractFiles * 100 / zipTotalFiles);
 
             }
         }
