@@ -11,22 +11,22 @@ namespace obberio
             uint tmp;
             ctx.IndexI = 0;
             ctx.IndexJ = 0;
-            byte[] ss = ctx.state;
+            byte[] state = ctx.state;
             int index = 0;
             while(index < 256){
-                ss[index] = (byte)index;
+                state[index] = (byte)index;
                 index++;
             }
             j = 0;
             k = 0;
             index =0;
             while (index < 256){
-                tmp = ss[index];
+                tmp = state[index];
                 k = (k + key[j] + tmp) & 0xff;
     			
-                i = ss[k];
-                ss[k] = (byte)tmp;
-                ss[index] = (byte)i;
+                i = state[k];
+                state[k] = (byte)tmp;
+                state[index] = (byte)i;
     			
                 j = j + 1;
                 if (j >= key_len) {
