@@ -1,7 +1,7 @@
 #!/usr/bin/env python3
-# Stand-in for the update server, which cannot be had here (see ../shared/PLAN.md,
-# "Update server protocol"). It issues a fresh key per area and serves the files of
-# stubs/package/ as a zip whose Green_10.hex is RC4-encrypted with that key.
+# Stand-in for the update server, which cannot be had here. It issues a fresh key
+# per area and serves the files of stubs/package/ as a zip whose Green_10.hex is
+# RC4-encrypted with that key.
 # Usage: python3 stubs/updateserver.py PORT   (binds 127.0.0.1; reach it with
 # http_proxy=http://127.0.0.1:PORT, the program's own URL stays as it is)
 import io
